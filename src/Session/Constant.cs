@@ -1,0 +1,50 @@
+using System;
+using System.Windows.Forms;
+
+namespace FreeApkDownloader.Session
+{
+    public class Constant
+    {
+        public Constant()
+        {
+        }
+
+        public class AccountType
+        {
+            public const string Google = "GOOGLE";
+
+            public const string Hosted = "HOSTED";
+
+            public const string HostedOrGoogle = "HOSTED_OR_GOOGLE";
+
+            public AccountType()
+            {
+            }
+        }
+
+        public class Config
+        {
+            public const string Service = "android";
+            public const int ProtocolVersion = 2;
+
+            public Config()
+            {
+            }
+        }
+
+        public class DefaultContext
+        {
+            public const string AndroidId = "0123456789123456";
+
+            public const string DeviceAndSdk = "passion:9";
+
+            public const int Unknown1 = 0;
+
+            public const int Version = 2009011;
+
+            public DefaultContext()
+            {
+            }
+        }
+    }
+}
