@@ -176,7 +176,7 @@ namespace FreeApkDownloader
                 SetlblStatus("Size :" + (this.AppSize / 1048576.0).ToString("0.00") + " MB");
                 SetProgressVisible();
             }
-            catch (WebException wx)
+            catch (WebException wx) when (wx.Message.Contains("403"))
             {
                 if (wx.Message.Contains("403"))
                 {

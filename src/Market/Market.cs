@@ -248,4 +248,327 @@ namespace FreeApkDownloader.Market
 			return Extensible.GetExtensionObject(ref this.extensionObject, createIfMissing);
 		}
 	}
+
+
+	[Serializable, ProtoContract(Name="Request")]
+	public class Request : IExtensible
+	{
+		private IExtension extensionObject;
+
+		private RequestContext _context = null;
+
+		private readonly List<Request.RequestGroup> _requestgroup = new List<Request.RequestGroup>();
+
+		public Request()
+		{
+		}
+
+		[ProtoMember(1, IsRequired=false, DataFormat=DataFormat.Default, Name="context")]
+		[DefaultValue(null)]
+		public RequestContext Context
+		{
+			get
+			{
+				return this._context;
+			}
+			set
+			{
+				this._context = value;
+			}
+		}
+
+		[ProtoMember(2, DataFormat=DataFormat.Group, Name="requestgroup")]
+		public List<Request.RequestGroup> Requestgroup
+		{
+			get
+			{
+				return this._requestgroup;
+			}
+		}
+
+		IExtension ProtoBuf.IExtensible.GetExtensionObject(bool createIfMissing)
+		{
+			return Extensible.GetExtensionObject(ref this.extensionObject, createIfMissing);
+		}
+
+		[Serializable, ProtoContract(Name="RequestGroup")]
+		public class RequestGroup : IExtensible
+		{
+			private IExtension extensionObject;
+
+			private GetAssetRequest _getAssetRequest = null;
+
+			public RequestGroup()
+			{
+			}
+
+			[ProtoMember(10, IsRequired=false, DataFormat=DataFormat.Default, Name="getAssetRequest")]
+			[DefaultValue(null)]
+			public GetAssetRequest getAssetRequest
+			{
+				get
+				{
+					return this._getAssetRequest;
+				}
+				set
+				{
+					this._getAssetRequest = value;
+				}
+			}
+
+			IExtension ProtoBuf.IExtensible.GetExtensionObject(bool createIfMissing)
+			{
+				return Extensible.GetExtensionObject(ref this.extensionObject, createIfMissing);
+			}
+		}
+	}
+
+	[Serializable, ProtoContract(Name="RequestContext")]
+	public class RequestContext : IExtensible
+	{
+		private IExtension extensionObject;
+
+		private string _authSubToken = "";
+
+		private int _unknown1;
+
+		private int _version;
+
+		private string _androidId = "";
+
+		private string _deviceAndSdkVersion = "";
+
+		public RequestContext()
+		{
+		}
+
+		[ProtoMember(1, IsRequired=true, Name="authSubToken", DataFormat=DataFormat.Default)]
+		public string AuthSubToken
+		{
+			get
+			{
+				return this._authSubToken;
+			}
+			set
+			{
+				this._authSubToken = value;
+			}
+		}
+
+		[ProtoMember(2, IsRequired=true, Name="unknown1", DataFormat=DataFormat.TwosComplement)]
+		public int Unknown1
+		{
+			get
+			{
+				return this._unknown1;
+			}
+			set
+			{
+				this._unknown1 = value;
+			}
+		}
+
+		[ProtoMember(3, IsRequired=true, Name="version", DataFormat=DataFormat.TwosComplement)]
+		public int Version
+		{
+			get
+			{
+				return this._version;
+			}
+			set
+			{
+				this._version = value;
+			}
+		}
+
+		[ProtoMember(4, IsRequired=true, Name="androidId", DataFormat=DataFormat.Default)]
+		public string AndroidId
+		{
+			get
+			{
+				return this._androidId;
+			}
+			set
+			{
+				this._androidId = value;
+			}
+		}
+
+		[DefaultValue("")]
+		[ProtoMember(5, IsRequired=false, Name="deviceAndSdkVersion", DataFormat=DataFormat.Default)]
+		public string DeviceAndSdkVersion
+		{
+			get
+			{
+				return this._deviceAndSdkVersion;
+			}
+			set
+			{
+				this._deviceAndSdkVersion = value;
+			}
+		}
+
+		IExtension ProtoBuf.IExtensible.GetExtensionObject(bool createIfMissing)
+		{
+			return Extensible.GetExtensionObject(ref this.extensionObject, createIfMissing);
+		}
+	}
+
+	[Serializable, ProtoContract(Name="GetAssetResponse")]
+	public class GetAssetResponse : IExtensible
+	{
+		private IExtension extensionObject;
+
+		private readonly List<GetAssetResponse.InstallAsset> _installasset = new List<GetAssetResponse.InstallAsset>();
+
+		public GetAssetResponse()
+		{
+		}
+
+		[ProtoMember(1, DataFormat=DataFormat.Group, Name="installasset")]
+		public List<GetAssetResponse.InstallAsset> installasset
+		{
+			get
+			{
+				return this._installasset;
+			}
+		}
+
+		IExtension ProtoBuf.IExtensible.GetExtensionObject(bool createIfMissing)
+		{
+			return Extensible.GetExtensionObject(ref this.extensionObject, createIfMissing);
+		}
+
+		[Serializable, ProtoContract(Name="InstallAsset")]
+		public class InstallAsset : IExtensible
+		{
+			private IExtension extensionObject;
+
+			private string _blobUrl = "";
+
+			private string _downloadAuthCookieName = "";
+
+			private string _downloadAuthCookieValue = "";
+
+			public InstallAsset()
+			{
+			}
+
+			[DefaultValue("")]
+			[ProtoMember(6, IsRequired=false, Name="blobUrl", DataFormat=DataFormat.Default)]
+			public string blobUrl
+			{
+				get
+				{
+					return this._blobUrl;
+				}
+				set
+				{
+					this._blobUrl = value;
+				}
+			}
+
+			[DefaultValue("")]
+			[ProtoMember(13, IsRequired=false, Name="downloadAuthCookieName", DataFormat=DataFormat.Default)]
+			public string downloadAuthCookieName
+			{
+				get
+				{
+					return this._downloadAuthCookieName;
+				}
+				set
+				{
+					this._downloadAuthCookieName = value;
+				}
+			}
+
+			[DefaultValue("")]
+			[ProtoMember(14, IsRequired=false, Name="downloadAuthCookieValue", DataFormat=DataFormat.Default)]
+			public string downloadAuthCookieValue
+			{
+				get
+				{
+					return this._downloadAuthCookieValue;
+				}
+				set
+				{
+					this._downloadAuthCookieValue = value;
+				}
+			}
+
+			IExtension ProtoBuf.IExtensible.GetExtensionObject(bool createIfMissing)
+			{
+				return Extensible.GetExtensionObject(ref this.extensionObject, createIfMissing);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Nothing reads the fields of this and the sub-responses below; each keeps what it receives in its extension object.
+	/// </summary>
+	[Serializable, ProtoContract(Name="ResponseContext")]
+	public class ResponseContext : IExtensible
+	{
+		private IExtension extensionObject;
+
+		IExtension ProtoBuf.IExtensible.GetExtensionObject(bool createIfMissing)
+		{
+			return Extensible.GetExtensionObject(ref this.extensionObject, createIfMissing);
+		}
+	}
+
+	[Serializable, ProtoContract(Name="AppsResponse")]
+	public class AppsResponse : IExtensible
+	{
+		private IExtension extensionObject;
+
+		IExtension ProtoBuf.IExtensible.GetExtensionObject(bool createIfMissing)
+		{
+			return Extensible.GetExtensionObject(ref this.extensionObject, createIfMissing);
+		}
+	}
+
+	[Serializable, ProtoContract(Name="CommentsResponse")]
+	public class CommentsResponse : IExtensible
+	{
+		private IExtension extensionObject;
+
+		IExtension ProtoBuf.IExtensible.GetExtensionObject(bool createIfMissing)
+		{
+			return Extensible.GetExtensionObject(ref this.extensionObject, createIfMissing);
+		}
+	}
+
+	[Serializable, ProtoContract(Name="GetImageResponse")]
+	public class GetImageResponse : IExtensible
+	{
+		private IExtension extensionObject;
+
+		IExtension ProtoBuf.IExtensible.GetExtensionObject(bool createIfMissing)
+		{
+			return Extensible.GetExtensionObject(ref this.extensionObject, createIfMissing);
+		}
+	}
+
+	[Serializable, ProtoContract(Name="CategoriesResponse")]
+	public class CategoriesResponse : IExtensible
+	{
+		private IExtension extensionObject;
+
+		IExtension ProtoBuf.IExtensible.GetExtensionObject(bool createIfMissing)
+		{
+			return Extensible.GetExtensionObject(ref this.extensionObject, createIfMissing);
+		}
+	}
+
+	[Serializable, ProtoContract(Name="SubCategoriesResponse")]
+	public class SubCategoriesResponse : IExtensible
+	{
+		private IExtension extensionObject;
+
+		IExtension ProtoBuf.IExtensible.GetExtensionObject(bool createIfMissing)
+		{
+			return Extensible.GetExtensionObject(ref this.extensionObject, createIfMissing);
+		}
+	}
 }
