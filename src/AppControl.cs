@@ -161,6 +161,7 @@ namespace FreeApkDownloader
                     responseStream.CopyTo(fs);
                 if (this.timer1 != null)
                     timer1.Stop();
+                System.Threading.Thread.Sleep(200);
                 SetProgressValue(AppSize);
                 SetDStatus("Download");
                 SetlblStatus("Downloaded");
