@@ -179,18 +179,14 @@ namespace FreeApkDownloader
             }
             catch (WebException wx) when (wx.Message.Contains("403"))
             {
-                if (wx.Message.Contains("403"))
-                {
-                    MessageBox.Show("Incorrect Primary Gmail Address/Password/DeviceID");
-                    SetDStatus("Download");
-                    SetlblStatus("Size :" + (this.AppSize / 1048576.0).ToString("0.00") + " MB");
-                    SetProgressVisible();
-                    if (this.timer1 != null)
-                        timer1.Stop();
-                    System.Threading.Thread.Sleep(200);
-                    this.downloadThread.Abort();
-
-                }
+                MessageBox.Show("Incorrect Primary Gmail Address/Password/DeviceID");
+                SetDStatus("Download");
+                SetlblStatus("Size :" + (this.AppSize / 1048576.0).ToString("0.00") + " MB");
+                SetProgressVisible();
+                if (this.timer1 != null)
+                    timer1.Stop();
+                System.Threading.Thread.Sleep(200);
+                this.downloadThread.Abort();
             }
             catch (Exception ex)
             {

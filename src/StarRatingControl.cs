@@ -46,8 +46,9 @@ namespace FreeApkDownloader
         private int StarAt(int x)
         {
             int offset = x - this.LeftMargin;
-            int star = offset / (this.StarSize + this.StarSpacing);
-            if (offset < 0 || star >= this.StarCount || offset % (this.StarSize + this.StarSpacing) > this.StarSize)
+            int size = this.StarSize;
+            int star = offset / (size + this.StarSpacing);
+            if (offset < 0 || star >= this.StarCount || offset % (size + this.StarSpacing) > size)
                 return 0;
             return star + 1;
         }
