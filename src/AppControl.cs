@@ -59,6 +59,7 @@ namespace FreeApkDownloader
                     this.Progress.Maximum = AppSize;
                     Application.DoEvents();
 
+                    this.fileToSave = string.Empty;
                     this.downloadThread = new Thread(new ThreadStart(() => download()));
                     this.downloadThread.Start();
                 }
@@ -173,6 +174,8 @@ namespace FreeApkDownloader
                 if (this.timer1 != null)
                     timer1.Stop();
                 System.Threading.Thread.Sleep(200);
+                if (File.Exists(this.fileToSave))
+                    File.Delete(this.fileToSave);
                 SetDStatus("Download");
                 SetlblStatus("Size :" + (this.AppSize / 1048576.0).ToString("0.00") + " MB");
                 SetProgressVisible();

@@ -58,7 +58,7 @@ namespace FreeApkDownloader.Tests
                 });
                 Assert.Equal(new[] { "Size :0.57 MB", "Download" }, new[] { card.Downloading.Text, card.Download.Text });
                 Assert.False(card.Progress.Visible);
-                Assert.InRange(new FileInfo(store.Saved + "App Two.apk").Length, 1, size - 1);
+                Assert.False(File.Exists(store.Saved + "App Two.apk"));
             }
         }
 
