@@ -63,6 +63,39 @@ namespace FreeApkDownloader.Tests
         }
 
         [Fact]
+        public void AStoreThatCannotBeReachedShowsWhyAndPutsTheCardBack()
+        {
+            string server = Environment.GetEnvironmentVariable("FREEAPK_MARKET_SERVER");
+            Environment.SetEnvironmentVariable("FREEAPK_MARKET_SERVER", "http://127.0.0.1:1");
+            try
+            {
+                using (Form form = Program.CreateForm(new[] { "com.example.one", "App One", "300000", "Vendor", "1" }))
+                {
+                    AppControl card = (AppControl)form.Controls[0];
+                    form.Show();
+                    card.Download.PerformClick();
+                    bool told = false;
+                    Pump(card, () =>
+                    {
+                        foreach (Form open in Application.OpenForms)
+                            if (open != form && open.IsHandleCreated && open.Visible && !told)
+                            {
+                                told = true;
+                                open.BeginInvoke(new Action(open.Close));
+                            }
+                    });
+                    Assert.True(told);
+                    Assert.Equal(new[] { "Size :0.29 MB", "Download" }, new[] { card.Downloading.Text, card.Download.Text });
+                    Assert.False(card.Progress.Visible);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("FREEAPK_MARKET_SERVER", server);
+            }
+        }
+
+        [Fact]
         public void StoreRefusesAWrongPasswordAndATokenItDidNotIssue()
         {
             MarketSession session = new MarketSession();
