@@ -55,8 +55,9 @@ namespace FreeApkDownloader
 
         private PointF[] StarPoints(int index)
         {
-            float radius = this.StarSize / 2f;
-            float centerX = this.LeftMargin + index * (this.StarSize + this.StarSpacing) + radius;
+            int size = this.StarSize;
+            float radius = size / 2f;
+            float centerX = this.LeftMargin + index * (size + this.StarSpacing) + radius;
             float centerY = this.TopMargin + radius;
             PointF[] points = new PointF[10];
             for (int i = 0; i < 10; i++)
