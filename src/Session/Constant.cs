@@ -1,14 +1,7 @@
-using System;
-using System.Windows.Forms;
-
 namespace FreeApkDownloader.Session
 {
     public class Constant
     {
-        public Constant()
-        {
-        }
-
         public class AccountType
         {
             public const string Google = "GOOGLE";
@@ -16,20 +9,12 @@ namespace FreeApkDownloader.Session
             public const string Hosted = "HOSTED";
 
             public const string HostedOrGoogle = "HOSTED_OR_GOOGLE";
-
-            public AccountType()
-            {
-            }
         }
 
         public class Config
         {
             public const string Service = "android";
             public const int ProtocolVersion = 2;
-
-            public Config()
-            {
-            }
         }
 
         public class DefaultContext
@@ -41,10 +26,6 @@ namespace FreeApkDownloader.Session
             public const int Unknown1 = 0;
 
             public const int Version = 2009011;
-
-            public DefaultContext()
-            {
-            }
         }
     }
 }
