@@ -9,7 +9,6 @@
 using System;
 using System.ComponentModel;
 using ProtoBuf;
-using FreeApkDownloader;
 using System.Collections.Generic;
 
 namespace FreeApkDownloader.Market
