@@ -30,7 +30,7 @@ namespace FreeApkDownloader
         private System.ComponentModel.IContainer components = null;
         
         private delegate void SetProgressBarDelegate(int value);
-        private delegate void SetProgressBarVDelegate();
+        private delegate void HideProgressDelegate();
         private delegate void SetTextCallback(string text);
 
         public AppControl()
@@ -67,7 +67,7 @@ namespace FreeApkDownloader
                 {
                     SetDStatus("Download");
                     SetlblStatus("Size :" + (this.AppSize / 1048576.0).ToString("0.00") + " MB");
-                    SetProgressVisible();
+                    HideProgress();
                     if (this.timer1 != null)
                         timer1.Stop();
                     System.Threading.Thread.Sleep(200);
@@ -81,7 +81,7 @@ namespace FreeApkDownloader
                     MessageBox.Show("Incorrect Primary Gmail Address/Password");
                     SetDStatus("Download");
                     SetlblStatus("Size :" + (this.AppSize / 1048576.0).ToString("0.00") + " MB");
-                    SetProgressVisible();
+                    HideProgress();
                     if (this.timer1 != null)
                         timer1.Stop();
                     System.Threading.Thread.Sleep(200);
@@ -93,7 +93,7 @@ namespace FreeApkDownloader
                     MessageBox.Show("Invalid Android Device Id");
                     SetDStatus("Download");
                     SetlblStatus("Size :" + (this.AppSize / 1048576.0).ToString("0.00") + " MB");
-                    SetProgressVisible();
+                    HideProgress();
                     if (this.timer1 != null)
                         timer1.Stop();
                     System.Threading.Thread.Sleep(200);
@@ -104,7 +104,7 @@ namespace FreeApkDownloader
                     MessageBox.Show("Download Failed. Check Internect Connection");
                     SetDStatus("Download");
                     SetlblStatus("Size :" + (this.AppSize / 1048576.0).ToString("0.00") + " MB");
-                    SetProgressVisible();
+                    HideProgress();
                     if (this.timer1 != null)
                         timer1.Stop();
                     System.Threading.Thread.Sleep(200);
@@ -166,7 +166,7 @@ namespace FreeApkDownloader
                 SetProgressValue(AppSize);
                 SetDStatus("Download");
                 SetlblStatus("Downloaded");
-                SetProgressVisible();
+                HideProgress();
 
             }
             catch (ThreadAbortException)
@@ -178,14 +178,14 @@ namespace FreeApkDownloader
                     File.Delete(this.fileToSave);
                 SetDStatus("Download");
                 SetlblStatus("Size :" + (this.AppSize / 1048576.0).ToString("0.00") + " MB");
-                SetProgressVisible();
+                HideProgress();
             }
             catch (WebException wx) when (wx.Message.Contains("403"))
             {
                 MessageBox.Show("Incorrect Primary Gmail Address/Password/DeviceID");
                 SetDStatus("Download");
                 SetlblStatus("Size :" + (this.AppSize / 1048576.0).ToString("0.00") + " MB");
-                SetProgressVisible();
+                HideProgress();
                 if (this.timer1 != null)
                     timer1.Stop();
                 System.Threading.Thread.Sleep(200);
@@ -199,7 +199,7 @@ namespace FreeApkDownloader
                 MessageBox.Show("Problem Occured in downloading " + AppName.Text + " : " + ex.Message);
                 SetDStatus("Download");
                 SetlblStatus("Size :" + (this.AppSize / 1048576.0).ToString("0.00") + " MB");
-                SetProgressVisible();
+                HideProgress();
             }
             if (this.timer1 != null)
                 timer1.Stop();
@@ -228,11 +228,11 @@ namespace FreeApkDownloader
                 this.Progress.Value = value;
             }
         }
-        private void SetProgressVisible()
+        private void HideProgress()
         {
             if (this.Progress.InvokeRequired)
             {
-                SetProgressBarVDelegate method = new SetProgressBarVDelegate(SetProgressVisible);
+                HideProgressDelegate method = new HideProgressDelegate(HideProgress);
                 this.Invoke(method, new object[] { });
             }
             else
