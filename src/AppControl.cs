@@ -119,11 +119,11 @@ namespace FreeApkDownloader
             try
             {
                 string ConfigFile = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + "\\FreeApkDownloader\\Config.xml";
-                XmlDocument resourceDocument = new XmlDocument();
-                resourceDocument.Load(ConfigFile);
-                string username = resourceDocument.SelectSingleNode("config/u").InnerText;
-                string password = resourceDocument.SelectSingleNode("config/p").InnerText;
-                string deviceid = resourceDocument.SelectSingleNode("config/a").InnerText;
+                XmlDocument configDocument = new XmlDocument();
+                configDocument.Load(ConfigFile);
+                string username = configDocument.SelectSingleNode("config/u").InnerText;
+                string password = configDocument.SelectSingleNode("config/p").InnerText;
+                string deviceid = configDocument.SelectSingleNode("config/a").InnerText;
                 Application.DoEvents();
                 session.Login(username, password);
                 session.Context.AndroidId = deviceid;
@@ -139,19 +139,19 @@ namespace FreeApkDownloader
                 req.CookieContainer = new CookieContainer();
                 req.CookieContainer.Add(new Cookie(cookieName, cookieValue) { Domain = "android.clients.google.com" });
 
-                string path = resourceDocument.SelectSingleNode("config/f").InnerText;
+                string path = configDocument.SelectSingleNode("config/f").InnerText;
                 string apkpath = path + AppName.Text;
-                string path1 = path + AppName.Text + ".apk";
+                string apkFile = path + AppName.Text + ".apk";
                 bool Loop = true;
                 int i = 1;
                 while (Loop)
                 {
-                    if (File.Exists(path1))
-                        path1 = apkpath + "(" + i++ + ").apk";
+                    if (File.Exists(apkFile))
+                        apkFile = apkpath + "(" + i++ + ").apk";
                     else
                         Loop = false;
                 }
-                this.fileToSave = path1;
+                this.fileToSave = apkFile;
 
                 this.timer1 = new System.Timers.Timer(500);
                 this.timer1.Elapsed += new ElapsedEventHandler(this.timer1_Tick);
